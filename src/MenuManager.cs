@@ -32,6 +32,8 @@ public class MenuManager : MonoBehaviour
         public bool unlocked;
         public bool bought;
         public int tier; //0,1,2,3,4
+        [HideInInspector]
+        public bool inspectorUnlocked, inspectorBought;
 
         [Header("Stats")]
         [Range(0f, 1f)]
@@ -74,6 +76,8 @@ public class MenuManager : MonoBehaviour
         public Sprite trackImage;
         public string sceneName;
         public bool unlocked;
+        [HideInInspector]
+        public bool inspectorUnlocked;
         public int laps = 3;
         public int opponents = 5;
     }
@@ -211,6 +215,14 @@ public class MenuManager : MonoBehaviour
 		// The order matters. CheckUnlockState must run before the first Garage draw, and
 		// InitializeVehicles reads the saved vehicle index.
 		UpdateUIPanels();
+        // The inspector's flags are kept for ClearData before CheckUnlockState overwrites them.
+        foreach (MenuVehicle menuVehicle in menuVehicles)
+        {
+            menuVehicle.inspectorUnlocked = menuVehicle.unlocked;
+            menuVehicle.inspectorBought = menuVehicle.bought;
+        }
+        foreach (RaceTracks raceTrack in raceTracks)
+            raceTrack.inspectorUnlocked = raceTrack.unlocked;
         CheckUnlockState();
         InitializeVehicles();
         LoadPreferenceValues();
@@ -472,6 +484,8 @@ public class MenuManager : MonoBehaviour
                 trackpanelImage.sprite = raceTracks[trackIndex].trackImage;
                 trackNameText.text = raceTracks[trackIndex].trackName;
                 trackRaceType.text = raceTracks[trackIndex].raceType.ToString();
+                trackLaps.text = raceTracks[trackIndex].laps.ToString();
+                trackOpponents.text = raceTracks[trackIndex].opponents.ToString();
                 for (int i = 0; i < descriptions.Count; i++)
                 {
                     if (descriptions[i].TypeName == raceTracks[trackIndex].raceType)
@@ -983,6 +997,13 @@ public class MenuManager : MonoBehaviour
     public void ClearData()
     {
         PlayerData.ClearData();
+        foreach (MenuVehicle menuVehicle in menuVehicles)
+        {
+            menuVehicle.unlocked = menuVehicle.inspectorUnlocked;
+            menuVehicle.bought = menuVehicle.inspectorBought;
+        }
+        foreach (RaceTracks raceTrack in raceTracks)
+            raceTrack.unlocked = raceTrack.inspectorUnlocked;
         // Unlock states are re-derived right after the wipe, and inspector "unlocked" or "bought"
         // flags are written back into PlayerPrefs.
         CheckUnlockState();
@@ -1075,6 +1096,7 @@ public class MenuManager : MonoBehaviour
             // check that the slider exists.
             soundVolumeSlider.value = 1;
         }
+        AudioListener.volume = soundVolumeSlider.value;
 
         if (PlayerPrefs.HasKey("PlayerName"))
             if (playerNameField)
