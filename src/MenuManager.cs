@@ -997,6 +997,8 @@ public class MenuManager : MonoBehaviour
     public void ClearData()
     {
         PlayerData.ClearData();
+        // The saved car is wiped too, so the car shown and raced goes back to the first one.
+        playerVehicleIndex = LoadVehicleIndex();
         foreach (MenuVehicle menuVehicle in menuVehicles)
         {
             menuVehicle.unlocked = menuVehicle.inspectorUnlocked;

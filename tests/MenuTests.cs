@@ -388,6 +388,7 @@ public class MenuTests : IDisposable
         menu.ToGarage();
         menu.Next();
         menu.BuyVehicle();
+        menu.SelectVehicle();
         PlayerData.DeductCurrency(CurrencyEnum.Energy, 4);
         Assert.True(menu.raceTracks[1].unlocked);
 
@@ -400,6 +401,8 @@ public class MenuTests : IDisposable
         Assert.True(menu.menuVehicles[0].bought);
         Assert.False(menu.raceTracks[1].unlocked);
         Assert.False(PlayerPrefs.HasKey("money"));
+        menu.CheckEnergy();
+        Assert.Equal(menu.menuVehicles[0].resourceName, PlayerPrefs.GetString("PlayerVehicle"));
     }
 
     [Fact]
