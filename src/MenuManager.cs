@@ -738,29 +738,29 @@ public class MenuManager : MonoBehaviour
         }
     }
 
-    public void AddLaps(int index)
+    public void AddLaps(int amount)
     {
         PlayButtonSFX();
-        raceTracks[trackIndex].laps += index;
+        raceTracks[trackIndex].laps += amount;
     }
 
-    public void AddOpponent(int index)
+    public void AddOpponent(int amount)
     {
         PlayButtonSFX();
-        raceTracks[trackIndex].opponents += index;
+        raceTracks[trackIndex].opponents += amount;
     }
 
-    public void AddRaceType(int index)
+    public void AddRaceType(int amount)
     {
-        AddRaceType(index, true);
+        AddRaceType(amount, true);
     }
 
-    public void AddRaceType(int index, bool playSound)
+    public void AddRaceType(int amount, bool playSound)
     {
         if (playSound)
             PlayButtonSFX();
 
-        raceIndex += index;
+        raceIndex += amount;
 
         // raceIndex maps to race types in this fixed order: 1 Circuit, 2 LapKnockout, 3 SpeedTrap,
         // 4 Checkpoints, 5 Elimination. Values outside 1..5 leave the track's type unchanged.
