@@ -559,8 +559,7 @@ public class MenuManager : MonoBehaviour
                 if (soundVolumeSlider)
                     AudioListener.volume = soundVolumeSlider.value;
                 // The two checks run every frame and keep the toggles mutually exclusive. If both
-                // were on, touch would be switched off by the second check, so the last one
-                // checked, tilt, wins.
+                // were on, the first check would switch tilt off, so touch wins.
                 if(touchToggle.isOn){
                     tiltToggle.isOn = false;
                 }
